@@ -1,0 +1,11 @@
+using system = com.galnotia.sw.model.core.system;
+
+namespace com.galnotia.sw.client.proxy.standard.core.system
+{
+    public class Language : BaseProxy<system.Language>
+    {
+        public Language(string ConnectionString) : base(ConnectionString) { }
+
+        public override string AppUrl { get { return "/sw/core/system/language"; } }
+    }
+}

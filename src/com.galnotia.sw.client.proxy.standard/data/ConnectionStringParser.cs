@@ -1,0 +1,33 @@
+using System;
+using System.Linq;
+
+namespace com.galnotia.sw.client.proxy.standard.data
+{
+    public static class ConnectionStringParser
+    {
+        public static string GetValue(string ConnectionString, string Key)
+        {
+            string value;
+
+            try
+            {
+                if ((String.IsNullOrWhiteSpace(ConnectionString) || String.IsNullOrWhiteSpace(Key)))
+                    throw new ArgumentException("Connection string or key are empty.");
+
+                var parameters = ConnectionString.Split(';');
+                var hostParameterCollection = parameters.Where(x => x.StartsWith(Key, StringComparison.InvariantCulture));
+                if (((hostParameterCollection == null) || !hostParameterCollection.Any()))
+                    throw new ArgumentException(String.Format("Connection string doesn't contain a {0} property.", Key));
+
+                var hostParameter = parameters.SingleOrDefault(x => x.StartsWith(Key, StringComparison.InvariantCulture));
+                value = hostParameter.Split('=')[1];
+            }
+            catch (Exception)
+            {
+                value = String.Empty;
+            }
+            finally { }
+            return value;
+        }
+    }
+}

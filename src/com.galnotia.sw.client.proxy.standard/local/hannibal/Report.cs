@@ -1,0 +1,11 @@
+using hannibal = com.galnotia.sw.model.local.hannibal;
+
+namespace com.galnotia.sw.client.proxy.standard.local.hannibal
+{
+    public class Report : BaseProxy<hannibal.Report>
+    {
+        public Report(string ConnectionString) : base(ConnectionString) { }
+
+        public override string AppUrl { get { return "/sw/local/hannibal/report"; } }
+    }
+}
