@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using com.galnotia.sw.client.proxy.standard.core.data;
 using com.galnotia.sw.client.proxy.standard.system;
 using com.galnotia.sw.model;
 using com.galnotia.sw.model.core.data;
@@ -23,6 +24,36 @@ namespace com.galnotia.sw.client.proxy.standard
                 
             }
 
+        }
+
+        protected BaseProxy(string ConnectionString) : this()
+        {
+            try
+            {
+                string Value(string Key)
+                {
+                    string Text = ConnectionStringParser.GetValue(ConnectionString, Key);
+                    return Text == String.Empty ? null : Text;
+                }
+
+                if (Value("Hostname") == null)
+                    return;
+
+                int.TryParse(Value("Port"), out int Port);
+                Guid.TryParse(Value("Token"), out Guid Token);
+
+                Server.ClientConnections = new List<model.client.system.ClientConnection>
+                {
+                    new model.client.system.ClientConnection() { Protocol = Value("Protocol"), Hostname = Value("Hostname"), Port = Port, Hubname = Value("Hubname"), Token = Token }
+                };
+            }
+            catch (Exception)
+            {
+
+            }
+            finally
+            {
+            }
         }
         public async Task<IList<T>> GetAllAsync()
         {

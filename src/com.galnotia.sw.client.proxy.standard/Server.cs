@@ -21,13 +21,13 @@ namespace com.galnotia.sw.client.proxy.standard
     {
         #region Properties
 
-        public static Session Session { get; private set; }
+        public static Session Session { get; private set; } = new Session();
 
         public static String MediaGuidFormat { get; private set; }
 
         public static String MediaTypeHeader { get; private set; }
 
-        public static List<ClientConnection> ClientConnections { get; private set; }
+        public static List<ClientConnection> ClientConnections { get; internal set; }
 
         #endregion
 
@@ -321,7 +321,7 @@ namespace com.galnotia.sw.client.proxy.standard
 
                 CacheGlobal CacheGlobal = await cscg.GetAsync();
 
-                string Url = $"{ClientConnection.Protocol}://{ClientConnection.Hostname}:{ClientConnection.Port}{ (NoSessionId ? "" : Session.Id.ToString(MediaGuidFormat))}{MethodUrl}";
+                string Url = $"{ClientConnection.Protocol}://{ClientConnection.Hostname}:{ClientConnection.Port}{ (NoSessionId ? "" : "/" + Session.Id.ToString(MediaGuidFormat))}{MethodUrl}";
                 Url = Url.Replace("##TOKEN##", ClientConnection.Token.ToString(MediaGuidFormat));
 
                 return new Uri(Url).AbsoluteUri;
@@ -423,7 +423,7 @@ namespace com.galnotia.sw.client.proxy.standard
             }
         }
 
-        public static async Task<Boolean> DoHttpPostBooleanAsync(String MethodUrl, object Data, Boolean NoSessionId = false)
+        public static async Task<Boolean> DoHttpPostBooleanAsync(String MethodUrl, object Data = null, Boolean NoSessionId = false)
         {
             try
             {
@@ -476,7 +476,7 @@ namespace com.galnotia.sw.client.proxy.standard
             }
         }
 
-        public static async Task<TE> DoHttpPostSimpleAsync<TE>(String MethodUrl, String Data, Boolean NoSessionId = false)
+        public static async Task<TE> DoHttpPostSimpleAsync<TE>(String MethodUrl, String Data = null, Boolean NoSessionId = false)
         {
             try
             {

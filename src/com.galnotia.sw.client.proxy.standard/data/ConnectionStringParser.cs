@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-namespace com.galnotia.sw.client.proxy.standard.data
+namespace com.galnotia.sw.client.proxy.standard.core.data
 {
     public static class ConnectionStringParser
     {

@@ -1,7 +1,7 @@
-using system = com.galnotia.sw.model.core.system;
-
 namespace com.galnotia.sw.client.proxy.standard.core.system
 {
+    using system = com.galnotia.sw.model.core.system;
+
     public class Language : BaseProxy<system.Language>
     {
         public Language(string ConnectionString) : base(ConnectionString) { }

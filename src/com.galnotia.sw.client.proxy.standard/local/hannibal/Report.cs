@@ -1,7 +1,7 @@
-using hannibal = com.galnotia.sw.model.local.hannibal;
-
 namespace com.galnotia.sw.client.proxy.standard.local.hannibal
 {
+    using hannibal = com.galnotia.sw.model.local.hannibal;
+
     public class Report : BaseProxy<hannibal.Report>
     {
         public Report(string ConnectionString) : base(ConnectionString) { }

@@ -1,7 +1,7 @@
-using morpheus = com.galnotia.sw.model.local.morpheus;
-
 namespace com.galnotia.sw.client.proxy.standard.local.morpheus
 {
+    using morpheus = com.galnotia.sw.model.local.morpheus;
+
     public class Directory: BaseProxy<morpheus.Directory>
     {
         public Directory(string ConnectionString) : base(ConnectionString) { }

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-using morpheus = com.galnotia.sw.model.local.morpheus;
-
 namespace com.galnotia.sw.client.proxy.standard.local.morpheus
 {
+    using morpheus = com.galnotia.sw.model.local.morpheus;
+
     public class Dox: BaseProxy<morpheus.Dox>
     {
         public Dox(string ConnectionString) : base(ConnectionString) { }

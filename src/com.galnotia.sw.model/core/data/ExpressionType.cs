@@ -1,0 +1,8 @@
+namespace com.galnotia.sw.model.core.data
+{
+    public enum ExpressionType
+    {
+        PLAIN,
+        LINQ
+    }
+}

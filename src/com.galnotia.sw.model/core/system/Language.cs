@@ -1,0 +1,6 @@
+namespace com.galnotia.sw.model.core.system
+{
+    public class Language : BaseClass
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace com.galnotia.sw.model.local.morpheus
+{
+    public class DoxViewGrid
+    {
+        public List<Dox> Doxs { get; set; }
+
+        public List<DoxIndex> DoxIndexs { get; set; }
+    }
+}
