@@ -99,10 +99,7 @@ namespace stubs.Server
             Api.MapPost("{A}/{B}/{C}/update/range", async (string A, string B, string C, HttpRequest Request) =>
                 BackEnd.Update(Model(A, B, C), await ReadList(Request, Model(A, B, C))));
             Api.MapPost("{A}/{B}/{C}/remove", async (string A, string B, string C, HttpRequest Request) =>
-            {
-                BackEnd.Remove(Model(A, B, C), BackEnd.Query(Model(A, B, C), await Read<Expression>(Request)));
-                return Results.Ok();
-            });
+                BackEnd.Remove(Model(A, B, C), BackEnd.Query(Model(A, B, C), await Read<Expression>(Request))));
             Api.MapPost("{A}/{B}/{C}/remove/{Id:guid}", (string A, string B, string C, Guid Id) =>
                 BackEnd.Find(Model(A, B, C), Id) is BaseClass Record ? BackEnd.Remove(Model(A, B, C), new[] { Record }) : Results.NotFound());
             Api.MapPost("{A}/{B}/{C}/remove/range", async (string A, string B, string C, HttpRequest Request) =>
