@@ -168,9 +168,11 @@ namespace stubs.Server
         }
 
         #region Store
+        private static readonly Dictionary<string, Type> Models = typeof(BaseClass).Assembly.GetTypes().ToDictionary(T => T.FullName, StringComparer.OrdinalIgnoreCase);
+
         private static Type Model(string A, string B, string C)
         {
-            return typeof(BaseClass).Assembly.GetTypes().First(T => string.Equals(T.FullName, $"com.galnotia.sw.model.{A}.{B}.{C}", StringComparison.OrdinalIgnoreCase));
+            return Models[$"com.galnotia.sw.model.{A}.{B}.{C}"];
         }
 
         private IList Of(Type Type)
