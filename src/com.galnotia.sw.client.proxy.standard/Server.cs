@@ -355,7 +355,7 @@ namespace com.galnotia.sw.client.proxy.standard
                     {
                         using (HttpClient HttpClient = new HttpClient())
                         {
-                            HttpResponseMessage Result = await HttpClient.GetAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, false));
+                            HttpResponseMessage Result = await HttpClient.GetAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, NoSessionId));
 
                             if (Result.StatusCode != HttpStatusCode.OK)
                                 return default(TE);
@@ -399,7 +399,7 @@ namespace com.galnotia.sw.client.proxy.standard
                     {
                         using (HttpClient HttpClient = new HttpClient())
                         {
-                            HttpResponseMessage Result = await HttpClient.GetAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, false));
+                            HttpResponseMessage Result = await HttpClient.GetAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, NoSessionId));
                             return Result.StatusCode == HttpStatusCode.OK ? true : false;
                         }
                     }
@@ -441,7 +441,7 @@ namespace com.galnotia.sw.client.proxy.standard
                         {
                             if (Data == null)
                             {
-                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, false), null);
+                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, NoSessionId), null);
                                 return Result.StatusCode == HttpStatusCode.OK ? true : false;
                             }
 
@@ -451,7 +451,7 @@ namespace com.galnotia.sw.client.proxy.standard
                             {
                                 StringContent.Headers.ContentType = new MediaTypeHeaderValue(MediaTypeHeader);
 
-                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, false), StringContent);
+                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, NoSessionId), StringContent);
                                 return Result.StatusCode == HttpStatusCode.OK ? true : false;
                             }
                         }
@@ -494,7 +494,7 @@ namespace com.galnotia.sw.client.proxy.standard
                         {
                             if (Data == null)
                             {
-                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, false), null);
+                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, NoSessionId), null);
 
                                 string ResultContent = await Result.Content.ReadAsStringAsync();
 
@@ -505,7 +505,7 @@ namespace com.galnotia.sw.client.proxy.standard
                             {
                                 StringContent.Headers.ContentType = new MediaTypeHeaderValue(MediaTypeHeader);
 
-                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, false), StringContent);
+                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, NoSessionId), StringContent);
 
                                 string ResultContent = await Result.Content.ReadAsStringAsync();
 
@@ -551,7 +551,7 @@ namespace com.galnotia.sw.client.proxy.standard
                         {
                             if (Data == null)
                             {
-                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, false), null);
+                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, NoSessionId), null);
 
                                 string ResultContent = await Result.Content.ReadAsStringAsync();
 
@@ -564,7 +564,7 @@ namespace com.galnotia.sw.client.proxy.standard
                             {
                                 StringContent.Headers.ContentType = new MediaTypeHeaderValue(MediaTypeHeader);
 
-                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, false), StringContent);
+                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, NoSessionId), StringContent);
 
                                 string ResultContent = await Result.Content.ReadAsStringAsync();
 
@@ -619,7 +619,7 @@ namespace com.galnotia.sw.client.proxy.standard
                                 if (Data != null && !String.IsNullOrWhiteSpace(DataName))
                                     MultipartFormDataContent.Add(new StringContent(JsonConvert.SerializeObject(Data)), DataName);
 
-                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, false), MultipartFormDataContent);
+                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, NoSessionId), MultipartFormDataContent);
 
                                 string ResultContent = await Result.Content.ReadAsStringAsync();
 
@@ -674,7 +674,7 @@ namespace com.galnotia.sw.client.proxy.standard
                                 if (Data != null && !String.IsNullOrWhiteSpace(DataName))
                                     MultipartFormDataContent.Add(new StringContent(JsonConvert.SerializeObject(Data)), DataName);
 
-                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, false), MultipartFormDataContent);
+                                HttpResponseMessage Result = await HttpClient.PostAsync(await ResolveUrlAsync(MethodUrl, ClientConnection, NoSessionId), MultipartFormDataContent);
                                 return Result.StatusCode == HttpStatusCode.OK ? true : false;
                             }
                         }

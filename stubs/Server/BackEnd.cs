@@ -19,6 +19,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
 using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.Configuration;
 
@@ -51,7 +52,8 @@ namespace stubs.Server
             #region Session
             RouteGroupBuilder Open = App.MapGroup("/{SessionId}/sw/core/system/session");
             Open.MapGet("ping/{Token}", (Guid Token) => Token == BackEnd.Token ? Results.Ok() : Results.NotFound());
-            Open.MapPost("login", async (HttpRequest Request) =>
+            // Login opens a session, so its URL carries none
+            App.MapPost("/sw/core/system/session/login", async (HttpRequest Request) =>
             {
                 Credential Credential = await Read<Credential>(Request);
                 Credential User = BackEnd.Users.FirstOrDefault(U => U.Username == Credential?.Username && U.Password == Credential?.Password);
@@ -66,8 +68,11 @@ namespace stubs.Server
             RouteGroupBuilder Api = App.MapGroup("/{SessionId}/sw").AddEndpointFilter(async (Context, Next) =>
                 Guid.TryParse(Context.HttpContext.Request.RouteValues["SessionId"] as string, out Guid Id) && BackEnd.Sessions.ContainsKey(Id) ? await Next(Context) : Results.Unauthorized());
             Api.MapPost("core/system/session/logout/{Id}", (Guid Id) => BackEnd.Sessions.Remove(Id) ? Results.Ok() : Results.NotFound());
-            Api.MapGet("core/system/session/changepassword/{Id}/{Current}/{New}", (Guid Id, string Current, string New) =>
+            Api.MapGet("core/system/session/changepassword/{Id}/{Current}/{New}", (Guid Id, HttpContext Context) =>
             {
+                // The passwords come escaped, and a route value keeps an escaped '/': they are read from the raw path
+                string[] Segments = Context.Features.Get<IHttpRequestFeature>().RawTarget.Split('/');
+                string Current = Uri.UnescapeDataString(Segments[^2]), New = Uri.UnescapeDataString(Segments[^1]);
                 if (!BackEnd.Sessions.TryGetValue(Id, out Credential User) || User.Password != Current)
                     return Results.Unauthorized();
                 User.Password = New;

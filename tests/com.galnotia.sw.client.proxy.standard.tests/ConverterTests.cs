@@ -27,6 +27,10 @@ namespace com.galnotia.sw.client.proxy.standard.tests
             string Text = await Converter.SerializeAsync<Dox>(D => D.Id == Id || (D.DataFileName.EndsWith(".pdf") && D.DataFileDescription == Quoted && !D.DataFileName.StartsWith("c")));
 
             Assert.Equal(Doxs.Take(2), Doxs.AsQueryable().Where(Text).ToList());
+
+            DateTime When = new DateTime(2026, 12, 11, 10, 0, 0);
+            List<Tuple<DateTime>> Dates = new List<Tuple<DateTime>> { Tuple.Create(When), Tuple.Create(When.AddDays(-1)) };
+            Assert.Equal(Dates.Take(1), Dates.AsQueryable().Where(await Converter.SerializeAsync<Tuple<DateTime>>(D => D.Item1 >= When)).ToList());
         }
     }
 }

@@ -35,6 +35,8 @@ namespace com.galnotia.sw.client.proxy.standard.tests
 
                 Assert.True(await Server.CacheGlobalCreateDefaultAsync());
                 Assert.True(await Server.CacheGlobalLoadAsync());
+                com.galnotia.sw.core.system.Cache.Keys.Add(new CacheGlobal());
+                Assert.Equal(2, system.CacheGlobal.Get().ClientConnections.Count);
                 Assert.Equal(new[] { 443, 80 }, Server.ClientConnections.ConvertAll(C => C.Port));
                 Assert.Equal("D", Server.MediaGuidFormat);
                 Assert.Equal("application/json", Server.MediaTypeHeader);
@@ -58,6 +60,8 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         {
             Assert.Equal("localhost", ConnectionStringParser.GetValue("Protocol=http;Hostname=localhost", "Hostname"));
             Assert.Equal("", ConnectionStringParser.GetValue("Protocol=http", "Port"));
+            Assert.Equal("x", ConnectionStringParser.GetValue("Hostname=h;Host=x", "Host"));
+            Assert.Equal("a=b", ConnectionStringParser.GetValue("Token=a=b", "Token"));
             Assert.Equal("", ConnectionStringParser.GetValue("", "Port"));
 
             Assert.Null(await new core.system.Language("Protocol=http;Hostname=localhost;Port=1").GetAllAsync());
@@ -104,9 +108,9 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         {
             await Fixture.ReadyAsync();
             Assert.False(await new Server().ChangePasswordAsync("wrong", "new"));
-            Assert.True(await new Server().ChangePasswordAsync("admin", "new"));
-            Assert.True(await Server.LoginAsync(new Credential { Username = "admin", Password = "new" }));
-            Assert.True(await new Server().ChangePasswordAsync("new", "admin"));
+            Assert.True(await new Server().ChangePasswordAsync("admin", "new/?"));
+            Assert.True(await Server.LoginAsync(new Credential { Username = "admin", Password = "new/?" }));
+            Assert.True(await new Server().ChangePasswordAsync("new/?", "admin"));
 
             await Server.LogoutAsync();
             Assert.False(await new Server().ChangePasswordAsync("admin", "new"));

@@ -130,7 +130,7 @@ namespace com.galnotia.sw.client.proxy.standard.system
                     if (!Init())
                         throw new Exception("The CacheGlobal could not be loaded");
 
-                return cacheglobal_;
+                return cs.Cache.Keys.Get<cacheglobal.CacheGlobal>();
             }
             catch (Exception)
             {

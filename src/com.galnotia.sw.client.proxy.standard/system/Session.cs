@@ -93,7 +93,7 @@ namespace com.galnotia.sw.client.proxy.standard.core.system
                 if (Server.Session == null || !Server.Session.IsAuthenticated) throw new Exception("No valid Session found");
 
                 string serviceUrl = await Server.ResolveAppUrlAsync(this.AppUrl);
-                serviceUrl = string.Format("{0}/changepassword/{1}/{2}/{3}", serviceUrl, Server.Session.Id.ToString(Server.MediaGuidFormat), PasswordCurrent, PasswordNew);
+                serviceUrl = string.Format("{0}/changepassword/{1}/{2}/{3}", serviceUrl, Server.Session.Id.ToString(Server.MediaGuidFormat), Uri.EscapeDataString(PasswordCurrent), Uri.EscapeDataString(PasswordNew));
 
                 return await Server.DoHttpGetBooleanAsync(serviceUrl);
 

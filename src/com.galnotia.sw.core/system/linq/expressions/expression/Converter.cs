@@ -85,6 +85,8 @@ namespace com.galnotia.sw.core.system.linq.expressions.expression
                     return "\"" + Id.ToString("D") + "\"";
                 case Boolean Flag:
                     return Flag ? "true" : "false";
+                case IFormattable Date when Date is DateTime || Date is DateTimeOffset:
+                    return "\"" + Date.ToString("o", CultureInfo.InvariantCulture) + "\"";
                 case IFormattable Number:
                     return Number.ToString(null, CultureInfo.InvariantCulture);
                 default:
