@@ -10,10 +10,8 @@ using System.Threading.Tasks;
 using com.galnotia.sw.core.system.io;
 using com.galnotia.sw.model.client.system;
 
-using ccsss = com.galnotia.sw.client.proxy.standard.core.system.Session;
-using cscg = com.galnotia.sw.client.proxy.standard.system.CacheGlobal;
-using mcsc = com.galnotia.sw.model.client.system.Credential;
-using mcsss = com.galnotia.sw.model.client.system.Session;
+using SessionProxy = com.galnotia.sw.client.proxy.standard.core.system.Session;
+using CacheGlobalProxy = com.galnotia.sw.client.proxy.standard.system.CacheGlobal;
 
 namespace com.galnotia.sw.client.proxy.standard
 {
@@ -37,7 +35,7 @@ namespace com.galnotia.sw.client.proxy.standard
         {
             try
             {
-                return await new ccsss().PingAsync();
+                return await new SessionProxy().PingAsync();
             }
             catch (Exception Ex)
             {
@@ -49,17 +47,17 @@ namespace com.galnotia.sw.client.proxy.standard
             }
         }
 
-        public static async Task<Boolean> LoginAsync(mcsc Credential)
+        public static async Task<Boolean> LoginAsync(Credential Credential)
         {
             try
             {
                 await LogoutAsync();
-                Guid Result = await new ccsss().LoginAsync(Credential);
+                Guid Result = await new SessionProxy().LoginAsync(Credential);
 
                 if (Result == Guid.Empty)
                     throw new Exception("Error in login");
 
-                Session = new mcsss()
+                Session = new Session()
                 {
                     Id = Result,
                     IsAuthenticated = true
@@ -84,7 +82,7 @@ namespace com.galnotia.sw.client.proxy.standard
                 if (Session == null || !Session.IsAuthenticated)
                     throw new Exception("No valid Session found");
 
-                Boolean Result = await new ccsss().LogoutAsync();
+                Boolean Result = await new SessionProxy().LogoutAsync();
 
                 if (!Result)
                     throw new Exception("Error in logout");
@@ -113,7 +111,7 @@ namespace com.galnotia.sw.client.proxy.standard
                 if (Session == null || !Session.IsAuthenticated)
                     throw new Exception("No valid Session found");
 
-                Boolean Result = await new ccsss().ChangePasswordAsync(PasswordCurrent, PasswordNew);
+                Boolean Result = await new SessionProxy().ChangePasswordAsync(PasswordCurrent, PasswordNew);
 
                 if (!Result)
                     throw new Exception("Error in change password");
@@ -137,7 +135,7 @@ namespace com.galnotia.sw.client.proxy.standard
                 if (Session == null || !Session.IsAuthenticated)
                     throw new Exception("No valid Session found");
 
-                Boolean Result = await new ccsss().RegisterMandateAsync(MandateId);
+                Boolean Result = await new SessionProxy().RegisterMandateAsync(MandateId);
 
                 if (!Result)
                     throw new Exception("Error in register mandate");
@@ -162,7 +160,7 @@ namespace com.galnotia.sw.client.proxy.standard
                 if (Session == null || !Session.IsAuthenticated)
                     throw new Exception("No valid Session found");
 
-                return await new ccsss().GetMandateAsync();
+                return await new SessionProxy().GetMandateAsync();
             }
             catch (Exception Ex)
             {
@@ -300,7 +298,7 @@ namespace com.galnotia.sw.client.proxy.standard
         {
             try
             {
-                if (!await cscg.CheckAsync())
+                if (!await CacheGlobalProxy.CheckAsync())
                 {
                     throw new Exception("Could not initialize CacheGlobal");
                 }
@@ -319,7 +317,7 @@ namespace com.galnotia.sw.client.proxy.standard
                 if (MethodUrl.EndsWith("/") || MethodUrl.EndsWith("\\"))
                     MethodUrl = MethodUrl.Remove(MethodUrl.Length - 1, 1);
 
-                CacheGlobal CacheGlobal = await cscg.GetAsync();
+                CacheGlobal CacheGlobal = await CacheGlobalProxy.GetAsync();
 
                 string Url = $"{ClientConnection.Protocol}://{ClientConnection.Hostname}:{ClientConnection.Port}{ (NoSessionId ? "" : "/" + Session.Id.ToString(MediaGuidFormat))}{MethodUrl}";
                 Url = Url.Replace("##TOKEN##", ClientConnection.Token.ToString(MediaGuidFormat));
@@ -344,7 +342,7 @@ namespace com.galnotia.sw.client.proxy.standard
             try
             {
 
-                if (!await cscg.CheckAsync())
+                if (!await CacheGlobalProxy.CheckAsync())
                 {
                     throw new Exception("Could not initialize CacheGlobal");
                 }
@@ -388,7 +386,7 @@ namespace com.galnotia.sw.client.proxy.standard
             try
             {
 
-                if (!await cscg.CheckAsync())
+                if (!await CacheGlobalProxy.CheckAsync())
                 {
                     throw new Exception("Could not initialize CacheGlobal");
                 }
@@ -428,7 +426,7 @@ namespace com.galnotia.sw.client.proxy.standard
             try
             {
 
-                if (!await cscg.CheckAsync())
+                if (!await CacheGlobalProxy.CheckAsync())
                 {
                     throw new Exception("Could not initialize CacheGlobal");
                 }
@@ -481,7 +479,7 @@ namespace com.galnotia.sw.client.proxy.standard
             try
             {
 
-                if (!await cscg.CheckAsync())
+                if (!await CacheGlobalProxy.CheckAsync())
                 {
                     throw new Exception("Could not initialize CacheGlobal");
                 }
@@ -538,7 +536,7 @@ namespace com.galnotia.sw.client.proxy.standard
             try
             {
 
-                if (!await cscg.CheckAsync())
+                if (!await CacheGlobalProxy.CheckAsync())
                 {
                     throw new Exception("Could not initialize CacheGlobal");
                 }
@@ -597,7 +595,7 @@ namespace com.galnotia.sw.client.proxy.standard
             try
             {
 
-                if (!await cscg.CheckAsync())
+                if (!await CacheGlobalProxy.CheckAsync())
                 {
                     throw new Exception("Could not initialize CacheGlobal");
                 }
@@ -652,7 +650,7 @@ namespace com.galnotia.sw.client.proxy.standard
             try
             {
 
-                if (!await cscg.CheckAsync())
+                if (!await CacheGlobalProxy.CheckAsync())
                 {
                     throw new Exception("Could not initialize CacheGlobal");
                 }

@@ -74,13 +74,13 @@ namespace com.galnotia.sw.client.proxy.standard.system
 
                 if (((ClientConnections == null) || (ClientConnections?.Count < 1))) {
                     #region Load CacheGlobal from json file
-                    cacheglobal.CacheGlobal cashglobal_ = Entity.Read<cacheglobal.CacheGlobal>("com.galnotia.sw.client.proxy.standard");
+                    cacheglobal.CacheGlobal cacheglobal_ = Entity.Read<cacheglobal.CacheGlobal>("com.galnotia.sw.client.proxy.standard");
 
-                    if (((cashglobal_ == null) || (cashglobal_?.ClientConnections == null) || (cashglobal_?.ClientConnections.Count < 1)))
+                    if (((cacheglobal_ == null) || (cacheglobal_?.ClientConnections == null) || (cacheglobal_?.ClientConnections.Count < 1)))
                         throw new Exception("The CacheGlobal config could not be loaded");
 
-                    ClientConnections = cashglobal_.ClientConnections;
-                    session = (cashglobal_.Session == null) ? session : cashglobal_.Session;
+                    ClientConnections = cacheglobal_.ClientConnections;
+                    session = (cacheglobal_.Session == null) ? session : cacheglobal_.Session;
                     #endregion
                 }
 

@@ -15,12 +15,12 @@ namespace com.galnotia.sw.client.proxy.standard.core.data
                     throw new ArgumentException("Connection string or key are empty.");
 
                 var parameters = ConnectionString.Split(';');
-                var hostParameterCollection = parameters.Where(x => x.Split('=')[0].TrimEnd().Equals(Key, StringComparison.InvariantCulture));
-                if (((hostParameterCollection == null) || !hostParameterCollection.Any()))
+                var keyParameterCollection = parameters.Where(x => x.Split('=')[0].TrimEnd().Equals(Key, StringComparison.InvariantCulture));
+                if (((keyParameterCollection == null) || !keyParameterCollection.Any()))
                     throw new ArgumentException(String.Format("Connection string doesn't contain a {0} property.", Key));
 
-                var hostParameter = parameters.SingleOrDefault(x => x.Split('=')[0].TrimEnd().Equals(Key, StringComparison.InvariantCulture));
-                value = hostParameter.Split(new[] { '=' }, 2)[1];
+                var keyParameter = parameters.SingleOrDefault(x => x.Split('=')[0].TrimEnd().Equals(Key, StringComparison.InvariantCulture));
+                value = keyParameter.Split(new[] { '=' }, 2)[1];
             }
             catch (Exception)
             {
