@@ -190,8 +190,8 @@ namespace com.galnotia.sw.client.proxy.standard
                     }
                 };
 
-                CacheGlobal.ClientConnections.Add(new ClientConnection() { Hostname = "localhost", Hubname = "jasmin", Port = 443, Protocol = "https", Token = new Guid("00000000-0000-0000-0000-000000000000"), Index = 0 });
-                CacheGlobal.ClientConnections.Add(new ClientConnection() { Hostname = "localhost", Hubname = "jasmin", Port = 80, Protocol = "http", Token = new Guid("00000000-0000-0000-0000-000000000000"), Index = 1 });
+                CacheGlobal.ClientConnections.Add(new ClientConnection() { Hostname = "localhost", Hubname = "jasmin", Port = 443, Protocol = "https", Token = Guid.Empty, Index = 0 });
+                CacheGlobal.ClientConnections.Add(new ClientConnection() { Hostname = "localhost", Hubname = "jasmin", Port = 80, Protocol = "http", Token = Guid.Empty, Index = 1 });
 
                 return await Entity.WriteAsync<CacheGlobal>(CacheGlobal, "com.galnotia.sw.client.proxy.standard");
             }

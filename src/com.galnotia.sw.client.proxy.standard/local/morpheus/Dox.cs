@@ -43,7 +43,7 @@ namespace com.galnotia.sw.client.proxy.standard.local.morpheus
             #region Do Http Post
             if ((DoxInput == null)) { // without DoxInput
             return await Server.DoHttpPostFileAsync<morpheus.Dox>(Url, Data, DataFileName
-                                                                      , (object)null); }
+                                                                      , null); }
             else { // with morpheus.DoxInput
             return await Server.DoHttpPostFileAsync<morpheus.Dox>(Url, Data, DataFileName
                                                                       , DoxInput
@@ -80,7 +80,7 @@ namespace com.galnotia.sw.client.proxy.standard.local.morpheus
                                        , DoxId);
             // Do Http Post
             return await Server.DoHttpPostFileBooleanAsync(Url, Data, DataFileName
-                                                                      , (object)null);
+                                                                      , null);
         }
         catch (Exception)
         {
