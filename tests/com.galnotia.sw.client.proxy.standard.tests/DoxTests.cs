@@ -31,7 +31,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         private static byte[] Bytes(string Text) => Encoding.UTF8.GetBytes(Text);
 
         [Fact]
-        public async Task J11_UploadAndUpdateFile()
+        public async Task UploadAndUpdateFile()
         {
             Dox Described = await Proxy.UploadFileAsync(Bytes("first"), "a.txt", new DoxInput { DataFileDescription = "described" });
             Assert.Equal("a.txt", Described.DataFileName);
@@ -46,7 +46,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J12_DownloadFile()
+        public async Task DownloadFile()
         {
             Dox Dox = await Proxy.UploadFileAsync(Bytes("hello"), "note.txt", new DoxInput { ConvertDataFileInPdf = true });
 
@@ -59,7 +59,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J13_GridOfDirectory()
+        public async Task GridOfDirectory()
         {
             Guid DirectoryId = Guid.NewGuid();
             Dox Inside = new Dox { Id = Guid.NewGuid(), DirectoryId = DirectoryId };
@@ -72,7 +72,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J14_SearchFiles()
+        public async Task SearchFiles()
         {
             string Text = Guid.NewGuid().ToString("N");
             Dox InFile = await Proxy.UploadFileAsync(Bytes("text " + Text), "x.txt");
@@ -86,7 +86,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J15_UpdateRangeIndexs()
+        public async Task UpdateRangeIndexs()
         {
             Dox Dox = new Dox { Id = Guid.NewGuid(), DataFileName = "indexed" };
             DoxIndex DoxIndex = new DoxIndex { Id = Guid.NewGuid(), DoxId = Dox.Id, Value = "first" };
@@ -99,7 +99,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J16_EmailFiles()
+        public async Task EmailFiles()
         {
             Dox Dox = await Proxy.UploadFileAsync(Bytes("mail"), "mail.txt");
 

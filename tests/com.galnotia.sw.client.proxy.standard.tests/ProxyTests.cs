@@ -24,7 +24,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         public Task DisposeAsync() => Task.CompletedTask;
 
         [Fact]
-        public async Task J7_EveryProxyReadsItsRecords()
+        public async Task EveryProxyReadsItsRecords()
         {
             string ConnectionString = Fixture.ConnectionString;
             await Read(new core.system.ItemIndex(ConnectionString));
@@ -48,7 +48,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J8_WriteStoresAndChangesRecords()
+        public async Task WriteStoresAndChangesRecords()
         {
             local.morpheus.Dox Proxy = new local.morpheus.Dox(Fixture.ConnectionString);
             model.local.morpheus.Dox A = new model.local.morpheus.Dox { Id = Guid.NewGuid(), DataFileName = "a" };
@@ -67,7 +67,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J9_RemoveTakesJustThoseRecords()
+        public async Task RemoveTakesJustThoseRecords()
         {
             local.hannibal.Report Proxy = new local.hannibal.Report(Fixture.ConnectionString);
             List<model.local.hannibal.Report> Reports = Enumerable.Range(0, 6).Select(N => new model.local.hannibal.Report { Id = Guid.NewGuid() }).ToList();
@@ -86,7 +86,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J10_QueryFindsTheMatches()
+        public async Task QueryFindsTheMatches()
         {
             local.morpheus.DoxIndex Proxy = new local.morpheus.DoxIndex(Fixture.ConnectionString);
             string Prefix = Guid.NewGuid().ToString("N");

@@ -20,7 +20,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J1_CacheGlobalIsWrittenLoadedSavedAndFilled()
+        public async Task CacheGlobalIsWrittenLoadedSavedAndFilled()
         {
             string FilePath = Path.Combine(AppContext.BaseDirectory, "com.galnotia.sw.client.proxy.standard", "CacheGlobal.json");
             try
@@ -56,7 +56,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J2_ConnectionStringNamesTheServer()
+        public async Task ConnectionStringNamesTheServer()
         {
             Assert.Equal("localhost", ConnectionStringParser.GetValue("Protocol=http;Hostname=localhost", "Hostname"));
             Assert.Equal("", ConnectionStringParser.GetValue("Protocol=http", "Port"));
@@ -71,7 +71,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J3_PingAnswersForTheConnectionsToken()
+        public async Task PingAnswersForTheConnectionsToken()
         {
             Assert.True(Fixture.PingedBeforeLogin);
             Fixture.Connect();
@@ -84,7 +84,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J4_LoginAndLogout()
+        public async Task LoginAndLogout()
         {
             Fixture.Connect();
             Assert.True(await Server.LoginAsync(BackEndFixture.Credential));
@@ -104,7 +104,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J5_ChangePassword()
+        public async Task ChangePassword()
         {
             await Fixture.ReadyAsync();
             Assert.False(await new Server().ChangePasswordAsync("wrong", "new"));
@@ -118,7 +118,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J6_Mandates()
+        public async Task Mandates()
         {
             await Fixture.ReadyAsync();
             List<Mandate> Mandates = await new Server().GetMandateAsync();
@@ -131,7 +131,7 @@ namespace com.galnotia.sw.client.proxy.standard.tests
         }
 
         [Fact]
-        public async Task J17_ResolveAppUrl()
+        public async Task ResolveAppUrl()
         {
             Assert.Equal("/sw/x", await Server.ResolveAppUrlAsync("\\sw/x/"));
             Assert.Equal("", await Server.ResolveAppUrlAsync(" "));
